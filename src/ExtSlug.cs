@@ -947,9 +947,8 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get
             {
-                // Compares to "ON", while SweepContinuous compares the same query to "1"; the two
-                // can disagree for one reply.
-                if (mHost.QueryDevice("INIT:CONT?") == "ON")
+                // The instrument answers 1 or 0, as SweepContinuous reads the same query.
+                if (mHost.QueryDevice("INIT:CONT?") == "1")
                     return true;
                 else
                     return false;

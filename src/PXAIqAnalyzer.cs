@@ -159,10 +159,10 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get
             {
-                // -1 means not set through this class. The device reply is then scaled by 1000,
-                // and a value set through the setter is returned unchanged in kHz.
+                // -1 means not set through this class. The device reply in Hz is then divided by
+                // 1000, and a value set through the setter is returned unchanged in kHz.
                 if (mDigIfBw_kHz == -1)
-                    return Convert.ToDouble(QueryDevice("WAV:DIF:BAND?")) * 1000;
+                    return Convert.ToDouble(QueryDevice("WAV:DIF:BAND?")) / 1000;
                 else
                     return mDigIfBw_kHz;
             }
