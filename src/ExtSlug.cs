@@ -32,9 +32,9 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             {
                 // Converts MHz to Hz for the command, e.g. 1850.5 MHz is sent as 1850500000.
                 double freq = value * 1E+06;
-                // The value is formatted with the current culture, so a locale using a comma
-                // decimal separator would put a comma into the command text.
-                Host.WriteDevice(string.Format("SERVice:CALibrate:SOURce:FREQuency {0}", freq)); // in Hz
+                // Formatted with the invariant culture, so the decimal separator is a point
+                // whatever the station's regional settings.
+                Host.WriteDevice(string.Format(CultureInfo.InvariantCulture, "SERVice:CALibrate:SOURce:FREQuency {0}", freq)); // in Hz
                 mFrequency_MHz = value;
             }
         }
@@ -50,7 +50,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             }
             set
             {
-                Host.WriteDevice(string.Format("SERVice:CALibrate:SOURce:AMPLitude {0}", value)); // real dBm
+                Host.WriteDevice(string.Format(CultureInfo.InvariantCulture, "SERVice:CALibrate:SOURce:AMPLitude {0}", value)); // real dBm
                 mAmplitude_dBm = value;
             }
         }
@@ -201,9 +201,9 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get { throw new Exception("feature not implemented"); }
             set {
-                // The value is appended with the current culture's number format and no unit, so
+                // The value is appended with the invariant culture's number format and no unit, so
                 // the instrument's default unit applies.
-                Host.WriteDevice("SERVice:PRODuction:CALibrate:SOURce:FREQuency:OFFSet "+value);
+                Host.WriteDevice("SERVice:PRODuction:CALibrate:SOURce:FREQuency:OFFSet "+value.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -218,7 +218,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             set
             {
                 // set RF system in SMM mode
-                Host.WriteDevice(string.Format("SERVice:CALibrate:SOURce:SFREQuency {0}", value));
+                Host.WriteDevice(string.Format(CultureInfo.InvariantCulture, "SERVice:CALibrate:SOURce:SFREQuency {0}", value));
                 mSynthFrequency_MHz = value;
             }
         }
@@ -243,7 +243,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             {
                 // Sends "on"/"off" rather than 1/0.
                 Host.WriteDevice(":SOURce:RADio:ARB:STATe " + (value ? "on" : "off"));
-                mAlcOpen = value;
+                mDigModState = value;
             }
         }
 
@@ -259,7 +259,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             }
             set
             {
-                Host.WriteDevice(string.Format("SERVice:CALibrate:SOURce:AHOLd:STATe {0}", value));
+                Host.WriteDevice(string.Format("SERVice:CALibrate:SOURce:AHOLd:STATe {0}", value ? 1 : 0));
                 mAttenHoldState = value;
             }
         }
@@ -404,15 +404,15 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 // 0 doubles as "not yet read", so a real 0 MHz centre is re-queried on every read.
                 if (mFrequency_MHz == 0)
                 {
-                    // Parsed with the current culture, unlike the source driver, and converted
+                    // Parsed with the invariant culture, as in the source driver, and converted
                     // from Hz to MHz.
-                    mFrequency_MHz = Double.Parse(mHost.QueryDevice(":SENS:FREQ:CENT?")) / 1000000;
+                    mFrequency_MHz = Double.Parse(mHost.QueryDevice(":SENS:FREQ:CENT?"), CultureInfo.InvariantCulture) / 1000000;
                 }
                 return mFrequency_MHz;
             }
             set
             {
-                mHost.WriteDevice(":SENS:FREQ:CENT " + value.ToString() + " MHz");
+                mHost.WriteDevice(":SENS:FREQ:CENT " + value.ToString(CultureInfo.InvariantCulture) + " MHz");
                 mFrequency_MHz = value;
             }
         }
@@ -438,7 +438,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
 
         }
 
-        private bool mSweepContinuous = true;
+        private bool? mSweepContinuous = null;
         public bool SweepContinuous
         {
             get
@@ -452,13 +452,12 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 {
                     mSweepContinuous = false;
                 }
-                return mSweepContinuous;
+                return mSweepContinuous.Value;
             }
             set
             {
-                // The write is skipped when the value matches the cache, which starts as true; if
-                // the instrument is not in continuous mode at start, setting true sends nothing
-                // until the getter has refreshed the cache.
+                // The write is skipped when the value matches the cache, which starts unknown, so
+                // the first set is always sent.
                 if (value != mSweepContinuous)
                 {
                     if (value == true)
@@ -483,12 +482,12 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 // -999 marks "not yet read"; once set, the cached value is returned without
                 // querying the analyzer.
                 if (mVideoTriggerLevel == -999)    // -999 out of display range
-                    mVideoTriggerLevel = Double.Parse(mHost.QueryDevice("TRIG:VID:LEV?"));
+                    mVideoTriggerLevel = Double.Parse(mHost.QueryDevice("TRIG:VID:LEV?"), CultureInfo.InvariantCulture);
                 return mVideoTriggerLevel;
             }
             set
             {
-                mHost.WriteDevice("TRIG:VID:LEV " + value.ToString() + " dBm");
+                mHost.WriteDevice("TRIG:VID:LEV " + value.ToString(CultureInfo.InvariantCulture) + " dBm");
                 mVideoTriggerLevel = value;
             }
         }
@@ -499,12 +498,12 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             get
             {
                 if (mBurstAbsTriggerLevel == -999)    // -999 out of display range
-                    mBurstAbsTriggerLevel = Double.Parse(mHost.QueryDevice("TRIG:RFB:LEV:ABS?"));
+                    mBurstAbsTriggerLevel = Double.Parse(mHost.QueryDevice("TRIG:RFB:LEV:ABS?"), CultureInfo.InvariantCulture);
                 return mBurstAbsTriggerLevel;
             }
             set
             {
-                mHost.WriteDevice("TRIG:RFB:LEV:ABS " + value.ToString() + " dBm");
+                mHost.WriteDevice("TRIG:RFB:LEV:ABS " + value.ToString(CultureInfo.InvariantCulture) + " dBm");
                 mBurstAbsTriggerLevel = value;
             }
         }
@@ -535,12 +534,12 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             get
             {
                 if (mReferenceLevel_dBm == -999)    // -999 out of display range
-                    mReferenceLevel_dBm = Double.Parse(mHost.QueryDevice(":DISP:WAV:VIEW:WIND:TRAC:Y:RLEV?"));
+                    mReferenceLevel_dBm = Double.Parse(mHost.QueryDevice(":DISP:WAV:VIEW:WIND:TRAC:Y:RLEV?"), CultureInfo.InvariantCulture);
                 return mReferenceLevel_dBm;
             }
             set
             {
-                mHost.WriteDevice(":DISP:WAV:VIEW:WIND:TRAC:Y:RLEV " + value.ToString() + " dBm");
+                mHost.WriteDevice(":DISP:WAV:VIEW:WIND:TRAC:Y:RLEV " + value.ToString(CultureInfo.InvariantCulture) + " dBm");
                 mReferenceLevel_dBm = value;
             }
         }
@@ -551,12 +550,12 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             get
             {
                 if (mDigIfBw_kHz == 0)
-                    mDigIfBw_kHz = Double.Parse(mHost.QueryDevice(":SENS:WAV:DIF:BAND?")) /1000;
+                    mDigIfBw_kHz = Double.Parse(mHost.QueryDevice(":SENS:WAV:DIF:BAND?"), CultureInfo.InvariantCulture) /1000;
                 return mDigIfBw_kHz;
             }
             set
             {
-                mHost.WriteDevice(":SENS:WAV:DIF:BAND " + value.ToString() + " kHz");
+                mHost.WriteDevice(":SENS:WAV:DIF:BAND " + value.ToString(CultureInfo.InvariantCulture) + " kHz");
                 mDigIfBw_kHz = value;
             }
         }
@@ -567,12 +566,12 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             get
             {
                 if (mMeasTime_ms == 0)
-                    mMeasTime_ms = Double.Parse(mHost.QueryDevice(":SENS:WAV:SWE:TIME?")) * 1000;
+                    mMeasTime_ms = Double.Parse(mHost.QueryDevice(":SENS:WAV:SWE:TIME?"), CultureInfo.InvariantCulture) * 1000;
                 return mMeasTime_ms;
             }
             set
             {
-                mHost.WriteDevice(":SENS:WAV:SWE:TIME " + value.ToString() + " ms");
+                mHost.WriteDevice(":SENS:WAV:SWE:TIME " + value.ToString(CultureInfo.InvariantCulture) + " ms");
                 mMeasTime_ms = value;
             }
         }
@@ -727,12 +726,12 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                     if (mMeasTime_ms == 0)
                     {
                         // the scale is 1/10th of the total range
-                        double scale = Convert.ToDouble(Host.QueryDevice("disp:wav:view:wind:trac:x:pdiv?")) * 10;
+                        double scale = Convert.ToDouble(Host.QueryDevice("disp:wav:view:wind:trac:x:pdiv?"), CultureInfo.InvariantCulture) * 10;
                         mMeasTime_ms = scale*1000;
                     }
                     // set band marker to mbo
                     // use less amount of ms (95%) as band power marker range; otherwise it always got a warning from instrument firmware
-                    Host.WriteDevice("CALC:WAV:MARK:FUNC:BAND:SPAN " + (mMeasTime_ms * 0.95 / 1000));
+                    Host.WriteDevice("CALC:WAV:MARK:FUNC:BAND:SPAN " + (mMeasTime_ms * 0.95 / 1000).ToString(CultureInfo.InvariantCulture));
 
                 }
                 else
@@ -796,11 +795,11 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get
             {
-                return Double.Parse(mHost.QueryDevice(":DISP:WAV:VIEW:WIND:TRAC:Y:PDIV?"));
+                return Double.Parse(mHost.QueryDevice(":DISP:WAV:VIEW:WIND:TRAC:Y:PDIV?"), CultureInfo.InvariantCulture);
             }
             set
             {
-                mHost.WriteDevice(":DISP:WAV:VIEW:WIND:TRAC:Y:PDIV " + value.ToString() + " dB");
+                mHost.WriteDevice(":DISP:WAV:VIEW:WIND:TRAC:Y:PDIV " + value.ToString(CultureInfo.InvariantCulture) + " dB");
             }
         }
 
@@ -812,7 +811,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 string[] valArr = values.Split(',');
                 // Mean power is the third comma-separated field of the FETC:WAV1 result; a shorter
                 // reply throws.
-                return Double.Parse(valArr[2]);
+                return Double.Parse(valArr[2], CultureInfo.InvariantCulture);
             }
         }
 
@@ -823,7 +822,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 string values = mHost.QueryDevice("FETC:WAV1?");
                 string[] valArr = values.Split(',');
                 // Peak-to-mean ratio is the fifth field of the same result.
-                return Double.Parse(valArr[4]);
+                return Double.Parse(valArr[4], CultureInfo.InvariantCulture);
             }
         }
 
@@ -906,8 +905,8 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
 
         public void MarkerSetBand(double start, double stop)
         {
-            mHost.WriteDevice(":CALC:WAV:MARK1:FUNC:BAND:LEFT " + start.ToString() + " ms");
-            mHost.WriteDevice(":CALC:WAV:MARK1:FUNC:BAND:RIGH " + stop.ToString() + " ms");
+            mHost.WriteDevice(":CALC:WAV:MARK1:FUNC:BAND:LEFT " + start.ToString(CultureInfo.InvariantCulture) + " ms");
+            mHost.WriteDevice(":CALC:WAV:MARK1:FUNC:BAND:RIGH " + stop.ToString(CultureInfo.InvariantCulture) + " ms");
         }
 
         public void ModePreset()
@@ -938,7 +937,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
 
             for (int iii = 0; iii < voltageDataParsed.Length; iii++)
             {
-                iqData[iii] = Double.Parse(voltageDataParsed[iii]);
+                iqData[iii] = Double.Parse(voltageDataParsed[iii], CultureInfo.InvariantCulture);
             }
             return iqData;
         }
@@ -966,7 +965,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get
             {
-                return Double.Parse(mHost.QueryDevice(":CALC:WAV:MARK1:Y?"));
+                return Double.Parse(mHost.QueryDevice(":CALC:WAV:MARK1:Y?"), CultureInfo.InvariantCulture);
             }
         }
 

@@ -288,9 +288,8 @@ public class ExtXsa : IObtSpectrumAnalyzer {
         }
         set {
             Host.WriteDevice("CALC:MARK:PEAK:THR:STATE 1");
-            // The value is concatenated with the current culture, so a comma decimal separator
-            // would reach the instrument.
-            Host.WriteDevice("CALC:MARK:PEAK:THR " + value);
+            // The value is formatted with the invariant culture, so the decimal separator is a point.
+            Host.WriteDevice("CALC:MARK:PEAK:THR " + value.ToString(CultureInfo.InvariantCulture));
         }
     }
 
@@ -413,6 +412,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
                     rd.Contains("E4443A") ||
                     rd.Contains("E4445A") ||
                     rd.Contains("E4446A") ||
+                    rd.Contains("E4447A") ||
                     rd.Contains("E4448A"))
                 {
                     mModelType = ExtXsa.SpecAnalyzerModelType.PSA;
@@ -836,7 +836,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
     /// </summary>
     public virtual void MarkerToXPosition(double position)
     {
-        Host.WriteDevice(String.Format("CALC:MARK:X {0}",position));
+        Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "CALC:MARK:X {0}",position));
     }
     public virtual void MarkerToPeak()
     {
@@ -913,9 +913,10 @@ public class ExtXsa : IObtSpectrumAnalyzer {
             if (FrequencySpan_MHz == 0) //zero span version
             {
                 // Zero span maps time to points. For example, with a 1 s sweep and 1001 points,
-                // start = 0.05 s gives point 50.05 and stop = 0.95 s gives point 950.95.
-                startPt = Math.Max(0.0, (start / SweepTime_s) * SweepNumPoints);
-                stopPt = Math.Min((double)SweepNumPoints, (stop / SweepTime_s) * SweepNumPoints);
+                // start = 0.05 s gives point 50.05 and stop = 0.95 s gives point 950.95. Auto sweep
+                // time reads 0 and gives no time axis, so the band then covers the whole trace.
+                startPt = SweepTime_s == 0 ? 0.0 : Math.Max(0.0, (start / SweepTime_s) * SweepNumPoints);
+                stopPt = SweepTime_s == 0 ? SweepNumPoints : Math.Min((double)SweepNumPoints, (stop / SweepTime_s) * SweepNumPoints);
             }
             else
             {
@@ -1086,8 +1087,8 @@ public class ExtXsa : IObtSpectrumAnalyzer {
     /// <summary>
     /// Reads trace 1 as comma-separated ASCII values. The point count is queried fresh, not taken
     /// from the SweepNumPoints cache, so the array always matches the instrument's current setting.
-    /// If fewer values arrive than points were reported, indexing the split array throws and the
-    /// timeout is not restored.
+    /// If fewer values arrive than points were reported, indexing the split array throws; the
+    /// timeout is restored before that.
     /// </summary>
     public virtual double[] ReadTrace()
     {
@@ -1125,6 +1126,8 @@ public class ExtXsa : IObtSpectrumAnalyzer {
                 break;
             }
         }
+        //reset the old time-out
+        ((IInstrument)Host).TimeOut_ms = oldTimeout;
 
         // Chunks are joined with no separator, so a value split across two reads is glued back
         // together before splitting. For example "1.5,-2" + "0.3,4" gives 1.5, -20.3, 4.
@@ -1132,8 +1135,6 @@ public class ExtXsa : IObtSpectrumAnalyzer {
         for (int i = 0; i < numPoints; i++)
             retValue[i] = Convert.ToDouble(retValueStrings[i], CultureInfo.InvariantCulture);
 
-        //reset the old time-out
-        ((IInstrument)Host).TimeOut_ms = oldTimeout;
         return retValue;
 
     }
@@ -1183,27 +1184,27 @@ public class ExtXsa : IObtSpectrumAnalyzer {
             case "Video":
                 triggerSource = "VID"; // leaving this here just in case something, but mostly keeping it backward compatible with XsaSpectrumAnalyzer
                 Host.WriteDevice("TRIG:SOUR " + triggerSource);
-                // Nullable values are formatted with the current culture.
+                // Nullable values are formatted with the invariant culture.
                 if (level != null)
-                    Host.WriteDevice(String.Format("TRIG:{0}:LEV {1}", triggerSource, level));
+                    Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "TRIG:{0}:LEV {1}", triggerSource, level));
                 break;
             case "External":
                 triggerSource = "EXT"; // leaving this here just in case something, but mostly keeping it backward compatible with XsaSpectrumAnalyzer
                 Host.WriteDevice("TRIG:SOUR " + triggerSource);
                 if (level != null)
-                    Host.WriteDevice(String.Format("TRIG:{0}:LEV {1}", triggerSource, level));
+                    Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "TRIG:{0}:LEV {1}", triggerSource, level));
                 break;
             case "External1":
                 triggerSource = "EXT1";
                 Host.WriteDevice("TRIG:SOUR " + triggerSource);
                 if (level != null)
-                    Host.WriteDevice(String.Format("TRIG:{0}:LEV {1}", triggerSource, level));
+                    Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "TRIG:{0}:LEV {1}", triggerSource, level));
                 break;
             case "External2":
                 triggerSource = "EXT2";
                 Host.WriteDevice("TRIG:SOUR " + triggerSource);
                 if (level != null)
-                    Host.WriteDevice(String.Format("TRIG:{0}:LEV {1}", triggerSource, level));
+                    Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "TRIG:{0}:LEV {1}", triggerSource, level));
                 break;
             case "RFBurst":
             case "AbsRFBurst":
@@ -1211,14 +1212,14 @@ public class ExtXsa : IObtSpectrumAnalyzer {
                 Host.WriteDevice("TRIG:SOUR " + triggerSource);
                 Host.WriteDevice(String.Format("TRIG:{0}:LEV:TYPE ABS", triggerSource));
                 if (level != null)
-                    Host.WriteDevice(String.Format("TRIG:{0}:LEV:ABS {1}", triggerSource, level));
+                    Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "TRIG:{0}:LEV:ABS {1}", triggerSource, level));
                 break;
             case "RelRFBurst":
                 triggerSource = "RFB";
                 Host.WriteDevice("TRIG:SOUR " + triggerSource);
                 Host.WriteDevice(String.Format("TRIG:{0}:LEV:TYPE REL", triggerSource));
                 if (level != null)
-                    Host.WriteDevice(String.Format("TRIG:{0}:LEV:REL {1}", triggerSource, level));
+                    Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "TRIG:{0}:LEV:REL {1}", triggerSource, level));
                 break;
             default:
                 throw new Exception("Unknown burst type specified for XsaSpectrumAnalyzer");
@@ -1233,7 +1234,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
         if (delay_us != null)
         {
             Host.WriteDevice(String.Format("TRIG:{0}:DEL:STAT 1", triggerSource));
-            Host.WriteDevice(String.Format("TRIG:{0}:DEL {1} us", triggerSource, delay_us));
+            Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "TRIG:{0}:DEL {1} us", triggerSource, delay_us));
         }
         else
         {

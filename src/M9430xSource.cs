@@ -28,12 +28,11 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             set
             {
                 // The value is clamped at 6100 MHz and sent in Hz. For example, 2400 MHz is
-                // formatted as 2400000000 using the current culture, unlike the invariant-culture
-                // parse in the getter.
+                // formatted as 2400000000 using the invariant culture, as the getter parses it.
                 value = Math.Min(value, 6100);
 
                 double temp = value * 1e6;
-                mHost.WriteDevice(string.Format("SOURce:FREQuency {0}", temp));
+                mHost.WriteDevice(string.Format(CultureInfo.InvariantCulture, "SOURce:FREQuency {0}", temp));
                 mFrequency_MHz = value;
             }
         }
@@ -54,7 +53,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             }
             set
             {
-                mHost.WriteDevice(string.Format("SOURce:POWer {0}", value));
+                mHost.WriteDevice(string.Format(CultureInfo.InvariantCulture, "SOURce:POWer {0}", value));
                 mAmplitude_dBm = value;
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Agilent.Etms.Drivers;
 using Agilent.Etms.Drivers.Interfaces;
 using Agilent.Etms.MeasurementDrivers.Interfaces;
@@ -30,13 +31,13 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 // The cache is filled only by this first query or by the setter. A level changed
                 // on the instrument by other means is not seen until the setter runs again.
                 if (mVideoTriggerLevel == -999.0)
-                    mVideoTriggerLevel = Double.Parse(QueryDevice("TRIG:VID:LEV?"));
+                    mVideoTriggerLevel = Double.Parse(QueryDevice("TRIG:VID:LEV?"), CultureInfo.InvariantCulture);
                 
                 return mVideoTriggerLevel;          
             }
             set 
             {
-                WriteDevice("TRIG:VID:LEV " + value.ToString() + " dBm");
+                WriteDevice("TRIG:VID:LEV " + value.ToString(CultureInfo.InvariantCulture) + " dBm");
                 mVideoTriggerLevel = value;
             }
         }
@@ -47,14 +48,14 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             {
                 if ((mBurstAbsTriggerLevel == -999.0))
                 {
-                   mBurstAbsTriggerLevel = Double.Parse(QueryDevice("TRIG:RFB:LEV:ABS?"));
+                   mBurstAbsTriggerLevel = Double.Parse(QueryDevice("TRIG:RFB:LEV:ABS?"), CultureInfo.InvariantCulture);
                 }
                 return mBurstAbsTriggerLevel;
             }
 
             set
             {
-                WriteDevice("TRIG:RFB:LEV:ABS " + value.ToString() + " dBm");
+                WriteDevice("TRIG:RFB:LEV:ABS " + value.ToString(CultureInfo.InvariantCulture) + " dBm");
                 mBurstAbsTriggerLevel = value;
             }
         }
@@ -78,14 +79,14 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
 
         public double Frequency_MHz
         {
-            get { return Convert.ToDouble(QueryDevice("freq:cent?")) / 1e6; }
+            get { return Convert.ToDouble(QueryDevice("freq:cent?"), CultureInfo.InvariantCulture) / 1e6; }
             set
             {
                 // Requests above 6100 MHz are clamped to 6100 before sending, so the instrument
                 // never receives a higher centre frequency. For example, 7000 is sent as
                 // "freq:cent 6100 MHz".
                 value = Math.Min(value, 6100);
-                WriteDevice("freq:cent " + value + " MHz");
+                WriteDevice("freq:cent " + value.ToString(CultureInfo.InvariantCulture) + " MHz");
             }
         }
 
@@ -113,11 +114,11 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get
             {
-                return Convert.ToDouble(QueryDevice("DISP:WAV:VIEW:WIND:TRAC:Y:RLEV?"));
+                return Convert.ToDouble(QueryDevice("DISP:WAV:VIEW:WIND:TRAC:Y:RLEV?"), CultureInfo.InvariantCulture);
             }
             set
             {
-                WriteDevice("DISP:WAV:VIEW:WIND:TRAC:Y:RLEV " + value);
+                WriteDevice("DISP:WAV:VIEW:WIND:TRAC:Y:RLEV " + value.ToString(CultureInfo.InvariantCulture));
                 // At -50 dBm or below the preamp is switched on with full band, and above -50 dBm
                 // it is switched off. So every set of the reference level also decides the preamp
                 // state.
@@ -162,13 +163,13 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 // -1 means not set through this class. The device reply in Hz is then divided by
                 // 1000, and a value set through the setter is returned unchanged in kHz.
                 if (mDigIfBw_kHz == -1)
-                    return Convert.ToDouble(QueryDevice("WAV:DIF:BAND?")) / 1000;
+                    return Convert.ToDouble(QueryDevice("WAV:DIF:BAND?"), CultureInfo.InvariantCulture) / 1000;
                 else
                     return mDigIfBw_kHz;
             }
             set
             {
-                 WriteDevice("WAV:DIF:BAND " + value + " kHz");
+                 WriteDevice("WAV:DIF:BAND " + value.ToString(CultureInfo.InvariantCulture) + " kHz");
                  mDigIfBw_kHz = value;
             }
         }
@@ -187,11 +188,11 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 mMeasTime_ms = value;
                 // The device takes sweep time in seconds, so milliseconds are divided by 1000. For
                 // example, 20 ms is sent as 0.02.
-                WriteDevice("WAV:SWE:TIME " + (mMeasTime_ms / 1000));
+                WriteDevice("WAV:SWE:TIME " + (mMeasTime_ms / 1000).ToString(CultureInfo.InvariantCulture));
             }
         }
 
-        bool mSweepContinuous = true;
+        bool? mSweepContinuous = null;
 
         public bool SweepContinuous
         {
@@ -206,13 +207,12 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 {
                     mSweepContinuous = false;
                 }
-                return mSweepContinuous;
+                return mSweepContinuous.Value;
             }
             set
             {
-                // The write is skipped when the value equals the cached state. Since the field
-                // starts true, setting true before any get sends nothing even if the instrument is
-                // in single mode.
+                // The write is skipped when the value equals the cached state. The field starts
+                // unknown, so the first set is always sent.
                 if (value != mSweepContinuous)
                 {
                     if (value)
@@ -260,12 +260,12 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                     // instead: time per division times 10 divisions, stored as milliseconds.
                     if (mMeasTime_ms == 0)
                     {
-                        double divs = Convert.ToDouble(QueryDevice("disp:wav:view:wind:trac:x:pdiv?")) * 10;
+                        double divs = Convert.ToDouble(QueryDevice("disp:wav:view:wind:trac:x:pdiv?"), CultureInfo.InvariantCulture) * 10;
                         mMeasTime_ms = divs * 1000;
                     }
                     // The band span is 95% of the measurement time, converted to seconds. For
                     // example, 10 ms gives a span of 0.0095.
-                    WriteDevice("CALC:WAV:MARK:FUNC:BAND:SPAN " + ((mMeasTime_ms * 0.95) / 1000));
+                    WriteDevice("CALC:WAV:MARK:FUNC:BAND:SPAN " + ((mMeasTime_ms * 0.95) / 1000).ToString(CultureInfo.InvariantCulture));
                 }
                 else
                     WriteDevice("CALC:WAV:MARK:FUNC OFF");
@@ -321,11 +321,11 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get
             {
-                return Convert.ToDouble(QueryDevice("DISP:WAV:VIEW:WIND:TRAC:Y:PDIV?")); 
+                return Convert.ToDouble(QueryDevice("DISP:WAV:VIEW:WIND:TRAC:Y:PDIV?"), CultureInfo.InvariantCulture); 
             }
             set
             {
-                WriteDevice("DISP:WAV:VIEW:WIND:TRAC:Y:PDIV " + value);
+                WriteDevice("DISP:WAV:VIEW:WIND:TRAC:Y:PDIV " + value.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -337,7 +337,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
               // three fields throws IndexOutOfRangeException.
               string data = QueryDevice("FETC:WAV1?");
               string[] result = data.Split(',');
-              return Double.Parse(result[2]);
+              return Double.Parse(result[2], CultureInfo.InvariantCulture);
             }
 
         }
@@ -350,7 +350,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
               string[] result = data.Split(',');
               // Index 4 of the same reply is used, so at least five fields are needed. Each read
               // issues its own fetch, so two properties may come from different acquisitions.
-              return Double.Parse(result[4]);
+              return Double.Parse(result[4], CultureInfo.InvariantCulture);
             }
         }
 
@@ -368,8 +368,8 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         public void MarkerSetBand(double start, double stop)
         {
             // Both band edges are sent in milliseconds.
-            WriteDevice(":CALC:WAV:MARK1:FUNC:BAND:LEFT " + start.ToString() + " ms");
-            WriteDevice(":CALC:WAV:MARK1:FUNC:BAND:RIGH " + stop.ToString() + " ms");
+            WriteDevice(":CALC:WAV:MARK1:FUNC:BAND:LEFT " + start.ToString(CultureInfo.InvariantCulture) + " ms");
+            WriteDevice(":CALC:WAV:MARK1:FUNC:BAND:RIGH " + stop.ToString(CultureInfo.InvariantCulture) + " ms");
         }
 
         public void ModePreset()
@@ -390,8 +390,8 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             mAutoRange = false;
             mBandMarkerOn = false;
             mAdcDitherState = false;
-            // This goes through the property, so "init:cont off" is sent only when the cached
-            // state is not already false.
+            // The preset leaves the sweep continuous, so "init:cont off" is always sent.
+            mSweepContinuous = true;
             SweepContinuous = false;
         }
         public double[] ReadTrace()
@@ -404,7 +404,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
 
             for (int i = 0; i < result.Length; i++)
             {
-                resultNumber[i] = Double.Parse(result[i]);
+                resultNumber[i] = Double.Parse(result[i], CultureInfo.InvariantCulture);
             }
 
             return resultNumber;
@@ -433,7 +433,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get 
             {
-                return Double.Parse(QueryDevice(":CALC:WAV:MARK1:Y?"));
+                return Double.Parse(QueryDevice(":CALC:WAV:MARK1:Y?"), CultureInfo.InvariantCulture);
             }
         }
 

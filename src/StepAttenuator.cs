@@ -40,15 +40,15 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             {   
                 attenuatorX=value;
 
-                // The step table is added only once per attenuator type; if X and Y are the same
-                // type, the table of whichever is set first is kept.
-                if (!attnstring.ContainsKey(attenuatorX))
+                // Each attenuator's step table is added once, under its own name, so X and Y may
+                // be of the same type.
+                if (!attnstring.ContainsKey("X"))
                 {
                     string[] attnStepString = { "AB1234", "A1B234", "A2B134", "A12B34"
                                          , "A3B124", "A13B24", "A23B14", "A123B4"
                                          , "A34B12","A134B2","A234B1","A1234B"};
 
-                    attnstring.Add(attenuatorX, attnStepString);
+                    attnstring.Add("X", attnStepString);
                 }
             }
         }
@@ -61,12 +61,12 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             {
                 attenuatorY=value;
 
-                if (!attnstring.ContainsKey(attenuatorY))
+                if (!attnstring.ContainsKey("Y"))
                 {
                     string[] attnStepString = { "AB5678", "A5B678", "A6B578", "A56B78"
                                          , "A7B568", "A57B68", "A67B58", "A567B8"
                                          , "A78B56", "A578B6", "A678B5", "A5678B" };
-                    attnstring.Add(attenuatorY, attnStepString);
+                    attnstring.Add("Y", attnStepString);
                 }
             }
         }
@@ -79,10 +79,10 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 // index 3 to X and 7 to Y. The fractional part is dropped, and values of 120 or
                 // more, or negative ones, are outside the 12-entry tables and throw.
                 int stepIndex = (int)dStepAtten / 10;
-                WriteDevice(attnstring[attenuatorX][stepIndex]);
+                WriteDevice(attnstring["X"][stepIndex]);
 
                 stepIndex = (int)dStepAtten % 10;
-                WriteDevice(attnstring[attenuatorY][stepIndex]);
+                WriteDevice(attnstring["Y"][stepIndex]);
             }
             catch (Exception ex)
             {
@@ -91,7 +91,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             }
         }
 
-        private Dictionary<AttenuatorType, string[]> attnstring = new Dictionary<AttenuatorType, string[]>();
+        private Dictionary<string, string[]> attnstring = new Dictionary<string, string[]>();
 
 
         #endregion

@@ -28,7 +28,7 @@ public class ExtSlugTests
             "SERVice:CALibrate:SOURce:SFREQuency 3700",
             "SERVice:PRODuction:CALibrate:SOURce:FREQuency:OFFSet 2",
             ":SOURce:RADio:ARB:STATe on",
-            "SERVice:CALibrate:SOURce:AHOLd:STATe True" }, sim.Commands);
+            "SERVice:CALibrate:SOURce:AHOLd:STATe 1" }, sim.Commands);
         Assert.Equal(1850.5, slug.Frequency_MHz);
         Assert.False(slug.InternalFrequencyReference);
         Assert.True(slug.DigModState);

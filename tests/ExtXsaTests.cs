@@ -112,6 +112,7 @@ public class ExtXsaTests
     [InlineData("E4443A", "1DS", 0.1, 3000)]
     [InlineData("E4443A", "110", 10, 6700)]
     [InlineData("E4443A", "", 99000, 0)]
+    [InlineData("E4447A", "110", 10, 42980)]
     [InlineData("N9020A", "503", 99000, 0)]
     public void PreampRangeFollowsTheOptions(string model, string option, double min, double max)
     {
@@ -123,13 +124,15 @@ public class ExtXsaTests
     [Theory]
     [InlineData(0, 0.5, 3, "1000", "250")]            // zero span: times in s, stop clamped
     [InlineData(10, 990e6, 1004e6, "900", "0")]       // 995 to 1005 MHz: frequencies in Hz, start clamped
-    public void MarkerSetBandOnPsaGivesTracePoints(double span_MHz, double start, double stop, string stopPt, string startPt)
+    [InlineData(0, 0, 0, "1000", "0", 0)]             // auto sweep time reads 0 s: the whole trace
+    public void MarkerSetBandOnPsaGivesTracePoints(double span_MHz, double start, double stop, string stopPt, string startPt, double sweep_s = 2)
     {
         var sim = Analyzer("E4440A");
+        sim.Reply("SWEEP:TIME?", "0");
         var sa = new ExtXsa(sim);
         sa.Frequency_MHz = 1000;
         sa.FrequencySpan_MHz = span_MHz;
-        sa.SweepTime_s = 2;
+        sa.SweepTime_s = sweep_s;
         sa.SweepNumPoints = 1000;
         sa.MarkerSetBand(start, stop);
         Assert.Equal(new[] { "CALC:MARK:X:POS:STOP " + stopPt, "CALC:MARK:X:POS:START " + startPt }, sim.Commands.Skip(sim.Commands.Count - 2));

@@ -99,6 +99,25 @@ public class M9430xIqAnalyzerTests
     }
 
     [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void NumbersKeepTheirDecimalPointUnderACommaCulture(bool pxa)
+    {
+        var sim = new SimulatedInstrument("M9430A");
+        sim.Reply(":SENS:FREQ:CENT?", "2.4005E+09");
+        sim.Reply("freq:cent?", "2.4005E+09");
+        sim.Reply("FETC:WAV1?", "-20,-17.5,-21.25,-3,9.75");
+        CommaCulture.Run(() =>
+        {
+            IIqWaveformAnalyzer iq = pxa ? (IIqWaveformAnalyzer)new PXAIqAnalyzer(sim) : new M9430xIqAnalyzer(sim);
+            Assert.Equal(2400.5, iq.Frequency_MHz);
+            Assert.Equal(-21.25, iq.MeanPower_dBm);
+            iq.ReferenceLevel_dBm = -10.5;
+        });
+        Assert.Contains(sim.Commands, c => c.Contains("Y:RLEV -10.5"));
+    }
+
+    [Theory]
     [InlineData("B160M", 0)]
     [InlineData("B80M", 1)]
     [InlineData("B40M", 2)]

@@ -13,7 +13,8 @@ public class PXAIqAnalyzerTests
         sim.Reply("FETC:WAV2?", "0.5,-0.25");
         sim.Reply("disp:wav:view:wind:trac:x:pdiv?", "0.002");
         IIqWaveformAnalyzer iq = new PXAIqAnalyzer(sim);
-        iq.ModePreset();
+        iq.SweepContinuous = false;
+        iq.ModePreset(); // the preset makes the sweep continuous again
         iq.Frequency_MHz = 7000;
         iq.ReferenceLevel_dBm = -10;
         iq.DigIfBw_kHz = 100;
@@ -27,7 +28,7 @@ public class PXAIqAnalyzerTests
         iq.RunAlignment("RFG");
 
         Assert.Equal(new[] {
-            "INST:SEL BASIC", "*OPC?", "SYST:PRES", "*OPC?", "CONF:WAV", "*OPC?", "DISP:ENAB ON", "init:cont off",
+            "init:cont off", "INST:SEL BASIC", "*OPC?", "SYST:PRES", "*OPC?", "CONF:WAV", "*OPC?", "DISP:ENAB ON", "init:cont off",
             "freq:cent 6100 MHz", "DISP:WAV:VIEW:WIND:TRAC:Y:RLEV -10", "pow:gain off", "WAV:DIF:BAND 100 kHz",
             ":SENS:IFP WIDE", ":SENS:POW:RF:ATT 10", ":SENS:POW:RF:ATT:AUTO OFF", "SENS:WAV:AVER ON",
             "CALC:WAV:MARK:FUNC BPOW", "disp:wav:view:wind:trac:x:pdiv?", "CALC:WAV:MARK:FUNC:BAND:SPAN 0.019",

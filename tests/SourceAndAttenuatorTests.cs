@@ -12,7 +12,7 @@ public class SourceAndAttenuatorTests
         var sim = new SimulatedInstrument("M9430A");
         IObtSource source = new M9430xSource(sim);
         source.Frequency_MHz = 7000;
-        source.Amplitude_dBm = -5.5;
+        CommaCulture.Run(() => source.Amplitude_dBm = -5.5);
         source.RFState = true;
         source.ARBState = true;
         source.DigModState = false;
@@ -44,7 +44,9 @@ public class SourceAndAttenuatorTests
     {
         var sim = new SimulatedInstrument("Switch");
         Attenuator(sim).SetAttenuation(37);
-        Assert.Equal(new[] { "A12B34", "A567B8" }, sim.Commands);
+        var sameType = new StepAttenuator(sim) { AttenuatorX = AttenuatorType.OneDbStepsTo11dB, AttenuatorY = AttenuatorType.OneDbStepsTo11dB };
+        sameType.SetAttenuation(37);
+        Assert.Equal(new[] { "A12B34", "A567B8", "A12B34", "A567B8" }, sim.Commands);
     }
 
     [Fact]
