@@ -915,8 +915,9 @@ public class ExtXsa : IObtSpectrumAnalyzer {
                 // Zero span maps time to points. For example, with a 1 s sweep and 1001 points,
                 // start = 0.05 s gives point 50.05 and stop = 0.95 s gives point 950.95. Auto sweep
                 // time reads 0 and gives no time axis, so the band then covers the whole trace.
-                startPt = SweepTime_s == 0 ? 0.0 : Math.Max(0.0, (start / SweepTime_s) * SweepNumPoints);
-                stopPt = SweepTime_s == 0 ? SweepNumPoints : Math.Min((double)SweepNumPoints, (stop / SweepTime_s) * SweepNumPoints);
+                double sweepTime_s = SweepTime_s;
+                startPt = sweepTime_s == 0 ? 0.0 : Math.Max(0.0, (start / sweepTime_s) * SweepNumPoints);
+                stopPt = sweepTime_s == 0 ? SweepNumPoints : Math.Min((double)SweepNumPoints, (stop / sweepTime_s) * SweepNumPoints);
             }
             else
             {
