@@ -23,7 +23,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             {
                 // The instrument reports Hz; dividing by 1e6 gives MHz, e.g. "2400000000" reads
                 // back as 2400.
-                string data = Host.QueryDevice(string.Format("SERVice:CALibrate:SOURce:FREQuency?") );
+                string data = Host.QueryDevice("SERVice:CALibrate:SOURce:FREQuency?");
                 // Parsed with the invariant culture so a decimal point is read correctly whatever
                 // the station's regional settings.
                 return (Convert.ToDouble(data, CultureInfo.InvariantCulture) / 1000000);

@@ -160,7 +160,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
             this.mResolutionBandwidth_MHz = value;
             // Zero or a negative value switches on auto-coupling instead of sending a bandwidth.
             if (value <= 0)
-                Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "BAND:RES:AUTO ON"));
+                Host.WriteDevice("BAND:RES:AUTO ON");
             else
                 Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "BAND:RES {0} MHZ", value));
         }
@@ -186,7 +186,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
         {
             // Values below 1 µs, including zero and negatives, select auto sweep time.
             if (value < 1.0e-6)
-                Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "SWEEP:TIME:AUTO ON"));
+                Host.WriteDevice("SWEEP:TIME:AUTO ON");
             else
                 Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "SWEEP:TIME {0} S", value));
             // No cached value... this is the default behavior for
@@ -208,9 +208,9 @@ public class ExtXsa : IObtSpectrumAnalyzer {
             // Only the cache tracks this state. The constructor forces single sweep but leaves the
             // cache at its false default, which matches.
             if (value)
-                Host.WriteDevice(String.Format("INIT:CONT ON"));
+                Host.WriteDevice("INIT:CONT ON");
             else
-                Host.WriteDevice(String.Format("INIT:CONT OFF"));
+                Host.WriteDevice("INIT:CONT OFF");
             mContinuousSweepState = value;
         }
     }
@@ -237,14 +237,14 @@ public class ExtXsa : IObtSpectrumAnalyzer {
             this.mInternalPreampOn = value;
             if (value)
             {
-                Host.WriteDevice(String.Format("POWER:GAIN:STATE ON"));
+                Host.WriteDevice("POWER:GAIN:STATE ON");
                 // N90 models also need the full preamp band selected. The cast assumes the host
                 // also implements IInstrument.
                 if( ((IInstrument)Host).ModelNumber.Contains("N90") )
                     Host.WriteDevice("POWER:GAIN:BAND FULL");
             }
             else
-                Host.WriteDevice(String.Format("POWER:GAIN:STATE OFF"));
+                Host.WriteDevice("POWER:GAIN:STATE OFF");
 
         }
     }
@@ -314,11 +314,11 @@ public class ExtXsa : IObtSpectrumAnalyzer {
             // Counts below 2 turn averaging off, but the raw value is still cached. When on, the
             // count is sent before the state is enabled.
             if (value < 2)
-                Host.WriteDevice(String.Format("AVERAGE:STATE OFF"));
+                Host.WriteDevice("AVERAGE:STATE OFF");
             else
             {
                 Host.WriteDevice(String.Format("AVERAGE:COUNT {0}", value));
-                Host.WriteDevice(String.Format("AVERAGE:STATE ON"));
+                Host.WriteDevice("AVERAGE:STATE ON");
             }
         }
     }
@@ -338,7 +338,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
             mAttenuation_dB = value;
             // A negative value selects auto attenuation and is cached as given.
             if (value < 0)
-                Host.WriteDevice(String.Format("POWER:ATTENUATION:AUTO ON"));
+                Host.WriteDevice("POWER:ATTENUATION:AUTO ON");
             else
                 Host.WriteDevice(String.Format("POWER:ATTENUATION {0} DB", value));
         }
