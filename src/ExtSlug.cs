@@ -428,7 +428,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 {
                     mTimeout_ms = mHost.TimeOut_ms;
                 }
-                return mTimeout_ms; ;
+                return mTimeout_ms;
             }
             set
             {
@@ -511,7 +511,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         /// <summary>
         /// Property for trigger type on the analyzer. Can be IMM (free run) or IF (IF power =video trigger)
         /// </summary>
-        private string mTriggerType = Convert.ToString("IMM");
+        private string mTriggerType = "IMM";
         public string TriggerType
         {
             get

@@ -66,9 +66,8 @@ public class ExtXsa : IObtSpectrumAnalyzer {
         }
         set
         {
-            double myRd = value;
             // Formatting uses the invariant culture, so the decimal separator is always '.'.
-            Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "FREQ:CENT {0} MHz", myRd));
+            Host.WriteDevice(String.Format(CultureInfo.InvariantCulture, "FREQ:CENT {0} MHz", value));
             this.mFrequency_MHz = value;
         }
     }
@@ -179,7 +178,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
         {
             // Not cached; every read is a round trip. In auto mode the reply can be 0, which
             // MarkerFunction then uses as the zero-span band edge.
-            string retStr = Convert.ToString(Host.QueryDevice("SWEEP:TIME?").Trim(),CultureInfo.InvariantCulture);
+            string retStr = Host.QueryDevice("SWEEP:TIME?").Trim();
             return Convert.ToDouble(retStr,CultureInfo.InvariantCulture);
         }
         set
@@ -283,7 +282,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
     public virtual double PeakSearchThreshold
     {
         get {
-            string retStr = Convert.ToString(Host.QueryDevice("CALC:MARK:PEAK:THRE?").Trim(),CultureInfo.InvariantCulture);
+            string retStr = Host.QueryDevice("CALC:MARK:PEAK:THRE?").Trim();
             return Convert.ToDouble(retStr,CultureInfo.InvariantCulture);
         }
         set {
@@ -405,8 +404,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
             // UNSUPPORTED and is never re-queried.
             if (this.mModelType == SpecAnalyzerModelType.UNKNOWN)
             {
-                string rd = "";
-                rd = Host.QueryDevice("*IDN?");
+                string rd = Host.QueryDevice("*IDN?");
 
                 if (rd.Contains("E4440A") ||
                     rd.Contains("E4443A") ||
@@ -917,7 +915,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
                 // time reads 0 and gives no time axis, so the band then covers the whole trace.
                 double sweepTime_s = SweepTime_s;
                 startPt = sweepTime_s == 0 ? 0.0 : Math.Max(0.0, (start / sweepTime_s) * SweepNumPoints);
-                stopPt = sweepTime_s == 0 ? SweepNumPoints : Math.Min((double)SweepNumPoints, (stop / sweepTime_s) * SweepNumPoints);
+                stopPt = sweepTime_s == 0 ? SweepNumPoints : Math.Min(SweepNumPoints, (stop / sweepTime_s) * SweepNumPoints);
             }
             else
             {
@@ -925,7 +923,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
                 // 10 MHz gives 995e6 Hz, so start = 996e6 lands at point 0.1 × SweepNumPoints.
                 double startFreqHz = (Frequency_MHz - (FrequencySpan_MHz / 2.0)) * 1e6;
                 startPt = Math.Max(0.0, ((start - startFreqHz) / (FrequencySpan_MHz * 1e6)) * SweepNumPoints);
-                stopPt = Math.Min((double)SweepNumPoints, ((stop - startFreqHz) / (FrequencySpan_MHz * 1e6)) * SweepNumPoints);
+                stopPt = Math.Min(SweepNumPoints, ((stop - startFreqHz) / (FrequencySpan_MHz * 1e6)) * SweepNumPoints);
             }
             //PXA and MXA does infinite points ahead of time we can set the marker X position
             //PSA has a specified number of points; 
@@ -1040,7 +1038,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
 
             //read back results
             if (type != "OFF" && type !="ON")
-            { string resultString = Host.ReadDevice();}
+            { Host.ReadDevice();}
         }
 
         //Don't use a modal command bit since the LCI is about to go and check the error queue anyway

@@ -31,8 +31,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                 // formatted as 2400000000 using the invariant culture, as the getter parses it.
                 value = Math.Min(value, 6100);
 
-                double temp = value * 1e6;
-                mHost.WriteDevice(string.Format(CultureInfo.InvariantCulture, "SOURce:FREQuency {0}", temp));
+                mHost.WriteDevice(string.Format(CultureInfo.InvariantCulture, "SOURce:FREQuency {0}", value * 1e6));
                 mFrequency_MHz = value;
             }
         }
@@ -66,9 +65,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             get { return mRFState; }
             set
             {
-                int res = (value ? 1 : 0);
-
-                mHost.WriteDevice(string.Format("OUTput {0}", res));
+                mHost.WriteDevice(string.Format("OUTput {0}", value ? 1 : 0));
                 mRFState = value;
             }
         }
@@ -91,9 +88,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             get { return mARBState; }
             set
             {
-                int res = (value ? 1 : 0);
-
-                mHost.WriteDevice(string.Format("SOURCE:RADIO:ARB:STATE {0}", res));
+                mHost.WriteDevice(string.Format("SOURCE:RADIO:ARB:STATE {0}", value ? 1 : 0));
                 mARBState = value;
             }
         }
@@ -104,9 +99,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             get { return mDigModState; }
             set
             {
-                int res = (value ? 1 : 0);
-
-                mHost.WriteDevice(string.Format("outp:mod {0}", res));
+                mHost.WriteDevice(string.Format("outp:mod {0}", value ? 1 : 0));
                 mDigModState = value;
             }
         }

@@ -19,10 +19,9 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         private double mVideoTriggerLevel = -999.0;
         private double mBurstAbsTriggerLevel = -999.0;
         /// <summary>
-        /// Convert.ToString of a literal gives back the same string. The getter always queries the
-        /// instrument, so this starting value is never returned.
+        /// The getter always queries the instrument, so this starting value is never returned.
         /// </summary>
-        private string mTriggerType = Convert.ToString("IMM");
+        private string mTriggerType = "IMM";
 
         public double VideoTriggerLevel
         {
@@ -46,7 +45,7 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get
             {
-                if ((mBurstAbsTriggerLevel == -999.0))
+                if (mBurstAbsTriggerLevel == -999.0)
                 {
                    mBurstAbsTriggerLevel = Double.Parse(QueryDevice("TRIG:RFB:LEV:ABS?"), CultureInfo.InvariantCulture);
                 }
