@@ -443,8 +443,8 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get
             {
-                string boo = mHost.QueryDevice("init:cont?");
-                if (boo == "1")
+                string continuous = mHost.QueryDevice("init:cont?");
+                if (continuous == "1")
                 {
                     mSweepContinuous = true;
                 }
@@ -725,9 +725,9 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                     // e.g. 0.5 ms per division gives 5 ms.
                     if (mMeasTime_ms == 0)
                     {
-                        // the scale is 1/10th of the total range
-                        double scale = Convert.ToDouble(Host.QueryDevice("disp:wav:view:wind:trac:x:pdiv?"), CultureInfo.InvariantCulture) * 10;
-                        mMeasTime_ms = scale*1000;
+                        // the x scale per division is 1/10th of the total range
+                        double measTime_s = Convert.ToDouble(Host.QueryDevice("disp:wav:view:wind:trac:x:pdiv?"), CultureInfo.InvariantCulture) * 10;
+                        mMeasTime_ms = measTime_s*1000;
                     }
                     // set band marker to mbo
                     // use less amount of ms (95%) as band power marker range; otherwise it always got a warning from instrument firmware
@@ -935,9 +935,9 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
             // layout.
             double[] iqData = new double[voltageDataParsed.Length];
 
-            for (int iii = 0; iii < voltageDataParsed.Length; iii++)
+            for (int i = 0; i < voltageDataParsed.Length; i++)
             {
-                iqData[iii] = Double.Parse(voltageDataParsed[iii], CultureInfo.InvariantCulture);
+                iqData[i] = Double.Parse(voltageDataParsed[i], CultureInfo.InvariantCulture);
             }
             return iqData;
         }

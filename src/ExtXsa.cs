@@ -1108,7 +1108,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
         double[] retValue = new double[numPoints];
         Host.WriteDevice("TRACE? TRACE1");
         //read the 1st and make a string.  It isn't guaranteed to actually be the first, though.
-        string tmpvar = Host.ReadDevice();
+        string traceData = Host.ReadDevice();
         ((IInstrument)Host).TimeOut_ms = 500;
         // After the first read the timeout drops to 500 ms, and reads keep appending until one
         // throws. That exception is the only way out of the loop, so every trace read ends with at
@@ -1117,7 +1117,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
         {
             try
             {
-                tmpvar += Host.ReadDevice();
+                traceData += Host.ReadDevice();
             }
             catch
             {
@@ -1130,7 +1130,7 @@ public class ExtXsa : IObtSpectrumAnalyzer {
 
         // Chunks are joined with no separator, so a value split across two reads is glued back
         // together before splitting. For example "1.5,-2" + "0.3,4" gives 1.5, -20.3, 4.
-        string[] retValueStrings = tmpvar.Split(",".ToCharArray());
+        string[] retValueStrings = traceData.Split(",".ToCharArray());
         for (int i = 0; i < numPoints; i++)
             retValue[i] = Convert.ToDouble(retValueStrings[i], CultureInfo.InvariantCulture);
 

@@ -259,8 +259,8 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
                     // instead: time per division times 10 divisions, stored as milliseconds.
                     if (mMeasTime_ms == 0)
                     {
-                        double divs = Convert.ToDouble(QueryDevice("disp:wav:view:wind:trac:x:pdiv?"), CultureInfo.InvariantCulture) * 10;
-                        mMeasTime_ms = divs * 1000;
+                        double measTime_s = Convert.ToDouble(QueryDevice("disp:wav:view:wind:trac:x:pdiv?"), CultureInfo.InvariantCulture) * 10;
+                        mMeasTime_ms = measTime_s * 1000;
                     }
                     // The band span is 95% of the measurement time, converted to seconds. For
                     // example, 10 ms gives a span of 0.0095.
@@ -278,9 +278,9 @@ namespace Agilent.Etms.MeasurementDrivers.MBO
         {
             get
             {
-                string markerFuncState = QueryDevice(":WAV:ADC:DITH:AUTO?");
+                string ditherState = QueryDevice(":WAV:ADC:DITH:AUTO?");
 
-                if (markerFuncState == "1")
+                if (ditherState == "1")
                     mAdcDitherState = true;
                 else
                     mAdcDitherState = false;
