@@ -914,8 +914,16 @@ public class ExtXsa : IObtSpectrumAnalyzer {
                 // start = 0.05 s gives point 50.05 and stop = 0.95 s gives point 950.95. Auto sweep
                 // time reads 0 and gives no time axis, so the band then covers the whole trace.
                 double sweepTime_s = SweepTime_s;
-                startPt = sweepTime_s == 0 ? 0.0 : Math.Max(0.0, (start / sweepTime_s) * SweepNumPoints);
-                stopPt = sweepTime_s == 0 ? SweepNumPoints : Math.Min(SweepNumPoints, (stop / sweepTime_s) * SweepNumPoints);
+                if (sweepTime_s == 0)
+                {
+                    startPt = 0.0;
+                    stopPt = SweepNumPoints;
+                }
+                else
+                {
+                    startPt = Math.Max(0.0, (start / sweepTime_s) * SweepNumPoints);
+                    stopPt = Math.Min(SweepNumPoints, (stop / sweepTime_s) * SweepNumPoints);
+                }
             }
             else
             {
